@@ -1,0 +1,46 @@
+using Microsoft.AspNetCore.Mvc;
+using Lordetro.Aquadvanced.Worksites.Application.Management;
+using Lordetro.Aquadvanced.Worksites.Application.UseCases;
+
+namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
+
+[ApiController]
+[Route("api/aqdvud.worksites/assets")]
+[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+public class AssetController : ControllerBase
+{
+    private readonly IWorksiteContextGetter? worksiteContextGetter;
+    private readonly IGetSelectableAssets getSelectableAssets;
+
+    public AssetController(
+       IGetSelectableAssets getSelectableAssets)
+    {
+        this.getSelectableAssets = getSelectableAssets;
+    }
+
+    /// <summary>
+    /// When a worksite context getter is registered, dependency injection picks this constructor,
+    /// since it can satisfy more parameters.
+    /// </summary>
+    public AssetController(
+        IGetSelectableAssets getSelectableAssets,
+        IWorksiteContextGetter worksiteContextGetter):
+        this(getSelectableAssets)
+    {
+        this.worksiteContextGetter = worksiteContextGetter;
+    }
+
+    /// <summary>
+    /// With no context getter, falls back to data container 1.
+    /// </summary>
+    private int DataContainerId => this.worksiteContextGetter?.DataContainerId ?? 1;
+
+    [HttpGet]
+    [ProducesResponseType(200)]
+    public async Task<ActionResult<IEnumerable<SelectableAssetOutput>>> GetSelectableAssets()
+    {
+        var response = await this.getSelectableAssets.Execute(this.DataContainerId);
+
+        return this.Ok(response);
+    }
+}

@@ -1,0 +1,19 @@
+using Lordetro.Aquadvanced.Worksites.Application.UseCases;
+
+namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
+
+/// <summary>
+/// Base of unknown-field reports. Category is fixed by each subclass, so callers can tell worksite
+/// from configuration entries without a type check.
+/// </summary>
+public abstract class BaseUnknownFieldDto
+{
+    public string? WorksiteId { get; set; }
+    public abstract CustomFieldCategoryDto Category { get; }
+}
+
+public class CustomFieldDto
+{
+    public string? Id { get; set; }
+    public string Value { get; set; } = null!;
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Lordetro.Aquadvanced.Worksites.Application.UseCases;
+
+namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
+
+/// <summary>
+/// Read-only listing of the operators that can be assigned to work sites.
+/// </summary>
+[ApiController]
+[Route("api/aqdvud.worksites/operators")]
+[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+public class OperatorController : ControllerBase
+{
+    private readonly IGetOperators getOperator;
+
+    public OperatorController(IGetOperators getOperator)
+    {
+        this.getOperator = getOperator;
+    }
+
+    [HttpGet]
+    [ProducesResponseType((int)StatusCodes.Status200OK)]
+    [ProducesResponseType((int)StatusCodes.Status404NotFound)]
+    public async Task<ActionResult<List<OperatorModel>>> GetOperators()
+    {
+        // Whatever the use case returns, including an empty sequence, is sent back with 200.
+        IEnumerable<OperatorModel> operators = await getOperator.Execute();
+        return (ActionResult<List<OperatorModel>>)Ok(operators);
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Lordetro.Aquadvanced.Worksites.Application.UseCases;
+
+namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
+
+/// <summary>
+/// Read-only listing of the reasons a work site can be given.
+/// </summary>
+[ApiController]
+[Route("api/aqdvud.worksites/reasons")]
+[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+public class ReasonController : ControllerBase
+{
+    private readonly IGetReasons getReasons;
+
+    public ReasonController(IGetReasons getReasons)
+    {
+        this.getReasons = getReasons;
+    }
+
+    [HttpGet]
+    [ProducesResponseType((int)StatusCodes.Status200OK)]
+    [ProducesResponseType((int)StatusCodes.Status404NotFound)]
+    public async Task<ActionResult<List<ReasonModel>>> GetReasons()
+    {
+        // An empty sequence still yields 200 with an empty list.
+        IEnumerable<ReasonModel> reasons = await getReasons.Execute();
+        return (ActionResult<List<ReasonModel>>)Ok(reasons);
+    }
+}
