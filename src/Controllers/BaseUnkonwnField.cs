@@ -8,8 +8,8 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 /// from configuration entries without a type check. The derived types are listed so that a reply
 /// writes each entry's subclass members, not only the base's.
 /// </summary>
-[JsonDerivedType(typeof(WorksiteUnknownFieldDto))]
-[JsonDerivedType(typeof(WorksiteConfigurationUnknownFieldDto))]
+[JsonDerivedType(typeof(WorksiteUnknownFieldDto), nameof(CustomFieldCategoryDto.Worksite))]
+[JsonDerivedType(typeof(WorksiteConfigurationUnknownFieldDto), nameof(CustomFieldCategoryDto.Configuration))]
 public abstract class BaseUnknownFieldDto
 {
     public string? WorksiteId { get; set; }
