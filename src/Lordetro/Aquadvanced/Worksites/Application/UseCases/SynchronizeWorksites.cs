@@ -129,6 +129,7 @@ internal class SynchronizeWorksites : ISynchronizeWorksite, ISynchronizeWorksite
                         ExternId = sent.Id
                     };
                     this.store.Worksites.Add(worksite);
+                    applicationWorksites.Add(worksite);
                     result.AddedWorksitesIds.Add(sent.Id);
                     Log(result, sent.Id, SynchronizationLogSeverity.Info, "Worksite added");
                 }
