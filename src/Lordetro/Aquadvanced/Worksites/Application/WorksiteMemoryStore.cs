@@ -151,8 +151,16 @@ internal class WorksiteMemoryStore
         return true;
     }
 
-    public static List<string> UnknownFieldIds(IEnumerable<CustomFieldInput>? customFields, IEnumerable<CustomFieldSetting> settings) =>
-        (customFields ?? []).Select(field => field.Id).Where(id => settings.All(setting => setting.Id != id)).ToList();
+    /// <summary>
+    /// Parts the custom fields into those whose id is a setting and the others.
+    /// </summary>
+    public static (List<CustomFieldInput> Known, List<CustomFieldInput> Unknown) Split(
+        IEnumerable<CustomFieldInput>? customFields,
+        IEnumerable<CustomFieldSetting> settings)
+    {
+        var isKnown = (customFields ?? []).ToLookup(field => settings.Any(setting => setting.Id == field.Id));
+        return (isKnown[true].ToList(), isKnown[false].ToList());
+    }
 
     private static List<CustomField> ToCustomFields(IEnumerable<CustomFieldInput>? customFields, List<CustomFieldSetting> settings) =>
         (customFields ?? [])
@@ -166,8 +174,8 @@ internal class WorksiteMemoryStore
         IEnumerable<CustomFieldInput>? customFields,
         IEnumerable<CustomFieldSetting> settings)
     {
-        var unknownIds = UnknownFieldIds(customFields, settings);
-        return (unknownIds.Count == 0, "CustomFields", $"Unknown custom fields: {string.Join(", ", unknownIds)}");
+        var unknownFields = Split(customFields, settings).Unknown;
+        return (unknownFields.Count == 0, "CustomFields", $"Unknown custom fields: {string.Join(", ", unknownFields.Select(field => field.Id))}");
     }
 
     private static void ThrowIfAny(params (bool IsValid, string Field, string Message)[] checks)

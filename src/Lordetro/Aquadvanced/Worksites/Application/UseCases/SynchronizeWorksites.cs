@@ -173,7 +173,7 @@ internal class SynchronizeWorksites : ISynchronizeWorksite, ISynchronizeWorksite
     /// </summary>
     private void LeaveOutUnknownFields(WorksiteToSynchronized sent, SynchronizationResult result)
     {
-        (sent.CustomFields, var unknownFields) = Split(sent.CustomFields, this.store.ReferenceData.WorksiteCustomFieldSettings);
+        (sent.CustomFields, var unknownFields) = WorksiteMemoryStore.Split(sent.CustomFields, this.store.ReferenceData.WorksiteCustomFieldSettings);
         if (unknownFields.Count > 0)
         {
             result.UnknownFields.Add(new WorksiteUnknownField { WorksiteId = sent.Id, UnknownFields = unknownFields });
@@ -182,7 +182,7 @@ internal class SynchronizeWorksites : ISynchronizeWorksite, ISynchronizeWorksite
         var configurationFields = new List<WorksiteConfigurationCustomField>();
         foreach (var value in sent.Configurations ?? [])
         {
-            (value.CustomFields, var unknownConfigurationFields) = Split(value.CustomFields, this.store.ReferenceData.ConfigurationCustomFieldSettings);
+            (value.CustomFields, var unknownConfigurationFields) = WorksiteMemoryStore.Split(value.CustomFields, this.store.ReferenceData.ConfigurationCustomFieldSettings);
             if (unknownConfigurationFields.Count > 0)
             {
                 configurationFields.Add(new WorksiteConfigurationCustomField { WorksiteConfiguration = value, UnknownFields = unknownConfigurationFields });
@@ -193,14 +193,6 @@ internal class SynchronizeWorksites : ISynchronizeWorksite, ISynchronizeWorksite
         {
             result.UnknownFields.Add(new WorksiteConfigurationUnknownField { WorksiteId = sent.Id, UnknownFields = configurationFields });
         }
-    }
-
-    private static (List<CustomFieldInput> Known, List<CustomFieldInput> Unknown) Split(
-        IEnumerable<CustomFieldInput>? customFields,
-        List<CustomFieldSetting> settings)
-    {
-        var isKnown = (customFields ?? []).ToLookup(field => settings.Any(setting => setting.Id == field.Id));
-        return (isKnown[true].ToList(), isKnown[false].ToList());
     }
 
     private static void Log(SynchronizationResult result, string? worksiteId, SynchronizationLogSeverity severity, string message) =>
