@@ -19,12 +19,13 @@ public class AssetController : ControllerBase
     }
 
     /// <summary>
-    /// When a worksite context getter is registered, dependency injection picks this constructor,
-    /// since it can satisfy more parameters.
+    /// The framework uses this constructor; without a registered worksite context getter it is
+    /// left null.
     /// </summary>
+    [ActivatorUtilitiesConstructor]
     public AssetController(
         IGetSelectableAssets getSelectableAssets,
-        IWorksiteContextGetter worksiteContextGetter):
+        IWorksiteContextGetter? worksiteContextGetter = null):
         this(getSelectableAssets)
     {
         this.worksiteContextGetter = worksiteContextGetter;

@@ -37,13 +37,14 @@ public class SettingController : ControllerBase
     }
 
     /// <summary>
-    /// Used when an IWorksiteContextGetter is registered; the other constructor leaves it null,
-    /// which GetDynamicSettings tolerates.
+    /// The constructor the framework uses; without a registered IWorksiteContextGetter it is left
+    /// null, which GetDynamicSettings tolerates.
     /// </summary>
+    [ActivatorUtilitiesConstructor]
     public SettingController(
         IOptions<WorksiteOptions> worksiteOptions,
         IIdentityService identityService,
-        IUserAuthorizationInfoProvider userAuthorizationInfoProvider, IWorksiteContextGetter worksiteContextGetter)
+        IUserAuthorizationInfoProvider userAuthorizationInfoProvider, IWorksiteContextGetter? worksiteContextGetter = null)
         : this(worksiteOptions, identityService, userAuthorizationInfoProvider)
     {
         this.worksiteContextGetter = worksiteContextGetter;

@@ -5,6 +5,7 @@ using Lordetro.Aquadvanced.Worksites.Domain;
 using Lordetro.Em2s.Application.Web.API.Identity;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using System.Runtime.InteropServices;
 
 namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 
@@ -60,7 +61,9 @@ public class WorksiteController : ControllerBase
         this.getWorksiteConflicts = getWorksiteConflicts;
     }
 
-    public WorksiteController(ICreateWorksite createWorksite, IGetWorksite getWorksite, IUpdateWorksite updateWorksite, IAddWorksiteConfiguration addWorksiteConfiguration, IGetWorksiteConfiguration getWorksiteConfiguration, IUpdateWorksiteConfiguration updateWorksiteConfiguration, IDeleteWorksiteConfiguration deleteWorksiteConfiguration, IDeleteWorksiteConfigurations deleteWorksiteConfigurations, IDeleteWorksite deleteWorksite, IGetWorksites getWorksites, IGetWorksiteHistories getWorksiteHistories, ICloneWorksite cloneWorksite, IGetWorksitesForExport getWorksitesForExport, IGetWorksitesExtended getWorksitesExtended, IIdentityService identityService, IAddWorksiteRerouting addWorksiteRerouting, IDeleteWorksiteReroutings deleteWorksiteReroutings, IGetWorksiteRerouting getWorksiteRerouting, IUpdateWorksiteRerouting updateWorksiteRerouting, IWorksiteContextGetter worksiteContextGetter, IGetWorksiteConflicts getWorksiteConflicts) : this(createWorksite, getWorksite, updateWorksite, addWorksiteConfiguration, getWorksiteConfiguration, updateWorksiteConfiguration, deleteWorksiteConfiguration, deleteWorksiteConfigurations, deleteWorksite, getWorksites, getWorksiteHistories, cloneWorksite, getWorksitesForExport, getWorksitesExtended, identityService, addWorksiteRerouting, deleteWorksiteReroutings, getWorksiteRerouting, updateWorksiteRerouting, getWorksiteConflicts)
+    // The framework uses this constructor; without a registered context getter it is left null.
+    [ActivatorUtilitiesConstructor]
+    public WorksiteController(ICreateWorksite createWorksite, IGetWorksite getWorksite, IUpdateWorksite updateWorksite, IAddWorksiteConfiguration addWorksiteConfiguration, IGetWorksiteConfiguration getWorksiteConfiguration, IUpdateWorksiteConfiguration updateWorksiteConfiguration, IDeleteWorksiteConfiguration deleteWorksiteConfiguration, IDeleteWorksiteConfigurations deleteWorksiteConfigurations, IDeleteWorksite deleteWorksite, IGetWorksites getWorksites, IGetWorksiteHistories getWorksiteHistories, ICloneWorksite cloneWorksite, IGetWorksitesForExport getWorksitesForExport, IGetWorksitesExtended getWorksitesExtended, IIdentityService identityService, IAddWorksiteRerouting addWorksiteRerouting, IDeleteWorksiteReroutings deleteWorksiteReroutings, IGetWorksiteRerouting getWorksiteRerouting, IUpdateWorksiteRerouting updateWorksiteRerouting, [Optional, DefaultParameterValue(null)] IWorksiteContextGetter? worksiteContextGetter, IGetWorksiteConflicts getWorksiteConflicts) : this(createWorksite, getWorksite, updateWorksite, addWorksiteConfiguration, getWorksiteConfiguration, updateWorksiteConfiguration, deleteWorksiteConfiguration, deleteWorksiteConfigurations, deleteWorksite, getWorksites, getWorksiteHistories, cloneWorksite, getWorksitesForExport, getWorksitesExtended, identityService, addWorksiteRerouting, deleteWorksiteReroutings, getWorksiteRerouting, updateWorksiteRerouting, getWorksiteConflicts)
     {
         this.worksiteContextGetter = worksiteContextGetter;
     }

@@ -34,12 +34,14 @@ public class WorksiteTemplateController : ControllerBase
 
     /// <summary>
     /// This constructor adds the context getter on top of the three-argument one; the other fields
-    /// are set by the chained call, so they must stay assigned there.
+    /// are set by the chained call, so they must stay assigned there. The framework uses this one;
+    /// without a registered context getter it is left null.
     /// </summary>
+    [ActivatorUtilitiesConstructor]
     public WorksiteTemplateController(IWorksiteTemplateManager worksiteTemplateManager,
         IIdentityService identityService,
         IAuthorizationChecker authorizationChecker,
-        IWorksiteContextGetter worksiteContextGetter) : this(worksiteTemplateManager,
+        IWorksiteContextGetter? worksiteContextGetter = null) : this(worksiteTemplateManager,
         identityService,
         authorizationChecker)
     {

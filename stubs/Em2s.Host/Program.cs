@@ -19,12 +19,9 @@ new RuntimeInitializationContext(builder.Services, builder.Configuration)
     .ConfigureWorksiteApplication()
     .ConfigureWorksiteApi();
 
-// Controllers are created by dependency injection, which picks the constructor that takes the
-// most registered services, as the controllers expect.
 builder.Services
     .AddControllers(options => options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true)
-    .RegisterControllers()
-    .AddControllersAsServices();
+    .RegisterControllers();
 
 var app = builder.Build();
 app.RegisterMiddleWares();
