@@ -50,8 +50,8 @@ public class WorksiteTemplateController : ControllerBase
 
     /// <summary>
     /// Without a worksite context getter the controller falls back to the default data container
-    /// (1), so creates and applies made through the three-argument constructor always target
-    /// container 1, never the template container (-1).
+    /// (1), so creates and applies made without one always target container 1, never the template
+    /// container (-1).
     /// </summary>
     private int DataContainerId => worksiteContextGetter?.DataContainerId ??
                                    WorksiteConstants.DefaultDataContainerId;
