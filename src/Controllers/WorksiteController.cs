@@ -262,7 +262,7 @@ public class WorksiteController : ControllerBase
         this.AssertThatContextIsNotReadonly();
         var result = await this.cloneWorksite.Execute(worksiteId, this.identityService.CurrentUserId, this.DataContainerId);
 
-        return Created($"/{ControllerRoute}/{worksiteId}/clone/{result.Id}", result);
+        return Created($"/{ControllerRoute}/{result.Id}", result);
     }
 
     // This action needs to be called by our own service in order to notify the configuration to systems
@@ -278,7 +278,6 @@ public class WorksiteController : ControllerBase
         return Ok(GetWorksitesExtendedOutputPresenter.FormatCustomFieldsOutputs(output.ToList()));
     }
 
-    [AllowAnonymous]
     [HttpGet("{worksiteId}/conflicts")]
     [ProducesResponseType(200)]
     [ProducesResponseType(404)]
