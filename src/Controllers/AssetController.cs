@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Management;
 using Lordetro.Aquadvanced.Worksites.Application.UseCases;
 
@@ -34,7 +35,7 @@ public class AssetController : ControllerBase
     /// <summary>
     /// With no context getter, falls back to data container 1.
     /// </summary>
-    private int DataContainerId => this.worksiteContextGetter?.DataContainerId ?? 1;
+    private int DataContainerId => this.worksiteContextGetter?.DataContainerId ?? WorksiteConstants.DefaultDataContainerId;
 
     [HttpGet]
     [ProducesResponseType(200)]

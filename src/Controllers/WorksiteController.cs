@@ -1,3 +1,4 @@
+using Lordetro.Aquadvanced.Worksites.Application;
 using Lordetro.Aquadvanced.Worksites.Application.Exceptions;
 using Lordetro.Aquadvanced.Worksites.Application.Management;
 using Lordetro.Aquadvanced.Worksites.Application.UseCases;
@@ -68,7 +69,7 @@ public class WorksiteController : ControllerBase
         this.worksiteContextGetter = worksiteContextGetter;
     }
 
-    private int DataContainerId => this.worksiteContextGetter?.DataContainerId ?? 1;
+    private int DataContainerId => this.worksiteContextGetter?.DataContainerId ?? WorksiteConstants.DefaultDataContainerId;
 
     private bool IsReadonly => this.worksiteContextGetter?.IsReadonly ?? false;
 
@@ -136,7 +137,7 @@ public class WorksiteController : ControllerBase
     [ProducesResponseType(404)]
     public async Task<ActionResult<GetWorksiteConfigurationRequestOutput>> GetWorksiteConfiguration(Guid worksiteId, Guid configurationId, [FromQuery] bool isTemplate = false)
     {
-        var output = await this.getWorksiteConfiguration.Execute(worksiteId,  configurationId, isTemplate ? -1 : this.DataContainerId);
+        var output = await this.getWorksiteConfiguration.Execute(worksiteId,  configurationId, isTemplate ? WorksiteConstants.TemplateDataContainerId : this.DataContainerId);
         return Ok(GetWorksiteConfigurationRequestOutputMapping.ToRequestOutput(output));
     }
 
@@ -185,7 +186,7 @@ public class WorksiteController : ControllerBase
     public async Task<ActionResult> DeleteWorksiteConfiguration(Guid worksiteId, Guid configurationId, [FromQuery] bool isTemplate = false)
     {
         this.AssertThatContextIsNotReadonly();
-        await this.deleteWorksiteConfiguration.Execute(worksiteId, configurationId, isTemplate ? -1 : this.DataContainerId);
+        await this.deleteWorksiteConfiguration.Execute(worksiteId, configurationId, isTemplate ? WorksiteConstants.TemplateDataContainerId : this.DataContainerId);
         return Ok();
     }
 
@@ -197,7 +198,7 @@ public class WorksiteController : ControllerBase
     public async Task<ActionResult> DeleteWorksiteConfigurations(Guid worksiteId, [FromQuery] List<Guid> ids, [FromQuery] bool isTemplate = false)
     {
         this.AssertThatContextIsNotReadonly();
-        await this.deleteWorksiteConfigurations.Execute(worksiteId, ids, isTemplate ? -1 : this.DataContainerId);
+        await this.deleteWorksiteConfigurations.Execute(worksiteId, ids, isTemplate ? WorksiteConstants.TemplateDataContainerId : this.DataContainerId);
         return Ok();
     }
 
