@@ -37,7 +37,7 @@ public class ExternalApplicationController : ControllerBase
     [HttpPost("synchronize/{applicationName}")]
     [Produces(typeof(SynchronizationResultDto))]
     [ProducesResponseType(200)]
-    [ProducesResponseType((int)StatusCodes.Status400BadRequest)]
+    [ProducesResponseType(StatusCodes.Status400BadRequest)]
     public async Task<ActionResult<SynchronizationResultDto>> Synchronize(
         string applicationName,
         IReadOnlyCollection<WorksiteToSynchronizedDto> workSites)
@@ -57,7 +57,7 @@ public class ExternalApplicationController : ControllerBase
     [HttpPost("SynchronizeWorksitesAndConfigurations/{applicationName}")]
     [Produces(typeof(SynchronizationResultDto))]
     [ProducesResponseType(200)]
-    [ProducesResponseType((int)StatusCodes.Status400BadRequest)]
+    [ProducesResponseType(StatusCodes.Status400BadRequest)]
     public async Task<ActionResult<SynchronizeWorksitesAndConfigurationsResultDto>> SynchronizeWorksitesAndConfigurations(
         string applicationName,
         DateTime startDate,

@@ -22,12 +22,12 @@ public class OperatorController : ControllerBase
     }
 
     [HttpGet]
-    [ProducesResponseType((int)StatusCodes.Status200OK)]
-    [ProducesResponseType((int)StatusCodes.Status404NotFound)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<ActionResult<List<OperatorModel>>> GetOperators()
     {
         // Whatever the use case returns, including an empty sequence, is sent back with 200.
         IEnumerable<OperatorModel> operators = await getOperator.Execute();
-        return (ActionResult<List<OperatorModel>>)Ok(operators);
+        return Ok(operators);
     }
 }

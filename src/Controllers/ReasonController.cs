@@ -22,12 +22,12 @@ public class ReasonController : ControllerBase
     }
 
     [HttpGet]
-    [ProducesResponseType((int)StatusCodes.Status200OK)]
-    [ProducesResponseType((int)StatusCodes.Status404NotFound)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<ActionResult<List<ReasonModel>>> GetReasons()
     {
         // An empty sequence still yields 200 with an empty list.
         IEnumerable<ReasonModel> reasons = await getReasons.Execute();
-        return (ActionResult<List<ReasonModel>>)Ok(reasons);
+        return Ok(reasons);
     }
 }

@@ -51,7 +51,7 @@ public class SettingController : ControllerBase
     }
 
     [HttpGet("static")]
-    [ProducesResponseType((int)StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
     public async Task<ActionResult<StaticWorksiteWebSettings>> GetStaticSettings()
     {
         var authorizationInfo = await userAuthorizationInfoProvider.GetUserAuthorizationInfoAsync(identityService.CurrentUser);
@@ -77,7 +77,7 @@ public class SettingController : ControllerBase
     /// Synchronous body wrapped in a completed task so the action keeps an async signature.
     /// </summary>
     [HttpGet("dynamic")]
-    [ProducesResponseType((int)StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
     public Task<ActionResult<DynamicWorksiteWebSettings>> GetDynamicSettings()
     {
         // Without a context getter the client sees read-write mode with no minimum or maximum

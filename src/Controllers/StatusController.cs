@@ -22,12 +22,12 @@ public class StatusController : ControllerBase
     }
 
     [HttpGet]
-    [ProducesResponseType((int)StatusCodes.Status200OK)]
-    [ProducesResponseType((int)StatusCodes.Status404NotFound)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<ActionResult<List<StatusModel>>> GetStatus()
     {
         // An empty sequence still yields 200 with an empty list.
         IEnumerable<StatusModel> status = await getStatus.Execute();
-        return (ActionResult<List<StatusModel>>)Ok(status);
+        return Ok(status);
     }
 }

@@ -22,11 +22,11 @@ public class UnitController : ControllerBase
     }
 
     [HttpGet]
-    [ProducesResponseType((int)StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
     public async Task<ActionResult<List<UnitModel>>> GetUnits()
     {
         // Returned as is with 200; unlike the other listings, no 404 response is declared here.
         IEnumerable<UnitModel> units = await getUnits.Execute();
-        return (ActionResult<List<UnitModel>>)Ok(units);
+        return Ok(units);
     }
 }
