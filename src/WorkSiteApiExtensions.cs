@@ -18,10 +18,10 @@ public static class WorkSiteApiExtensions
 
         context.Services.AddOpenApiDocument(settings =>
         {
-            settings.DocumentName = "aqdvud.worksites.v1";
+            settings.DocumentName = ApiConsts.WorksitesV1GroupName;
             // Must match the GroupName on each controller's ApiExplorerSettings, or its endpoints
             // drop out of this OpenAPI document.
-            settings.ApiGroupNames = ["aqdvud.worksites.v1"];
+            settings.ApiGroupNames = [ApiConsts.WorksitesV1GroupName];
             settings.Title = $"Lordetro - Aquadvanced - Worksites API BFF v1";
             settings.Version = ApplicationVersionInfo.ProductVersion;
         });

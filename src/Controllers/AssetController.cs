@@ -7,7 +7,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 
 [ApiController]
 [Route("api/aqdvud.worksites/assets")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class AssetController : ControllerBase
 {
     private readonly IWorksiteContextGetter? worksiteContextGetter;

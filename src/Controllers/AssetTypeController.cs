@@ -5,7 +5,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 
 [ApiController]
 [Route("api/aqdvud.worksites/asset-types")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class AssetTypeController : ControllerBase
 {
     private readonly IGetAssetTypes getAssetTypes;

@@ -5,7 +5,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 
 [ApiController]
 [Route("api/aqdvud.worksites/constraints")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class ConstraintController : ControllerBase
 {
     private readonly IGetConstraintsByAssetTypeId getConstraintsByAssetTypeId;

@@ -6,7 +6,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 
 [ApiController]
 [Route("api/aqdvud.worksites/custom-fields-settings")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class CustomFieldSettingController : ControllerBase
 {
     private readonly IGetWorksiteCustomFieldsSettings getWorksiteCustomFieldsSettings;

@@ -13,7 +13,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 /// </summary>
 [ApiController]
 [Route("api/aqdvud.worksites/external")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class ExternalApplicationController : ControllerBase
 {
     private readonly ISynchronizeWorksite synchronizeWorksite;

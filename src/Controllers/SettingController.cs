@@ -18,7 +18,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 /// </summary>
 [ApiController]
 [Route("api/aqdvud.worksites/settings")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class SettingController : ControllerBase
 {
     private readonly IWorksiteContextGetter worksiteContextGetter;

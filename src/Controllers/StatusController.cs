@@ -11,7 +11,7 @@ namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 /// </summary>
 [ApiController]
 [Route("api/aqdvud.worksites/status")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class StatusController : ControllerBase
 {
     private readonly IGetStatus getStatus;

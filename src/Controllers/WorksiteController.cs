@@ -11,8 +11,8 @@ using System.Runtime.InteropServices;
 namespace Lordetro.Aquadvanced.Worksites.API.Controllers;
 
 [ApiController]
-[Route("api/aqdvud.worksites/worksites")]
-[ApiExplorerSettings(GroupName = "aqdvud.worksites.v1")]
+[Route(ControllerRoute)]
+[ApiExplorerSettings(GroupName = ApiConsts.WorksitesV1GroupName)]
 public class WorksiteController : ControllerBase
 {
     private const string ControllerRoute = "api/aqdvud.worksites/worksites";
